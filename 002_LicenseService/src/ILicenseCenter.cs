@@ -1,3 +1,4 @@
+namespace ALock35Server {
 [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
 [System.ServiceModel.ServiceContractAttribute(ConfigurationName="ILicenseCenter")]
 public interface ILicenseCenter {
@@ -19,4 +20,5 @@ public interface ILicenseCenter {
     
     [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/ILicenseCenter/GetNewLicense5", ReplyAction="http://tempuri.org/ILicenseCenter/GetNewLicense5Response")]
     int GetNewLicense5(out string newLicense, string registeredHardwareKey, string clientInfo, string clientInfo2, string clientInfo3, string clientInfo4, string clientInfo5);
+}
 }
