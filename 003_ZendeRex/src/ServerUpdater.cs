@@ -185,6 +185,7 @@ namespace ZendeRex
                     {
                         serverVersionLookupUrl = serverVersionLookupUrl + "/" + m_serverVersionLookupFileName;
                         string fileOut = Path.Combine(m_downloadDir, m_serverVersionLookupFileName);
+                        Directory.CreateDirectory(m_downloadDir);
 
                         WebClient client = new WebClient();
                         client.DownloadFile(serverVersionLookupUrl, fileOut);
