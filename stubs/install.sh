@@ -60,6 +60,10 @@ for part in $PARTS; do
         cp -r "$REPO/$part/src/bin/$CONFIGURATION/net48/." "$INSTALL_DIR/"
     fi
 done
+# MsSqlBackup (net10.0), in the folder of its own where the server manager's backup plan runs it.
+if [ -d "$REPO/006_MsSqlBackup/src/bin/$CONFIGURATION/net10.0" ]; then
+    mkdir -p "$INSTALL_DIR/MsSqlBackup" && cp -r "$REPO/006_MsSqlBackup/src/bin/$CONFIGURATION/net10.0/." "$INSTALL_DIR/MsSqlBackup/"
+fi
 
 # The registry path is the one the programs choose: Wow6432Node on a 64-bit system. csharp
 # prints any error but always exits 0, so any output is a failure.

@@ -79,6 +79,13 @@ namespace Backend.Tests
 
         public void Set(string name, string value)
         {
+            Keep(name);
+            UpdateServer.SetRegistry(name, value);
+        }
+
+        /// <summary>Remembers the value to put back, once.</summary>
+        public void Keep(string name)
+        {
             if (!m_saved.ContainsKey(name))
             {
                 using (RegistryKey key = Registry.LocalMachine.OpenSubKey(UpdateServer.RegistryPath))
@@ -86,7 +93,6 @@ namespace Backend.Tests
                     m_saved[name] = key == null ? null : key.GetValue(name);
                 }
             }
-            UpdateServer.SetRegistry(name, value);
         }
 
         public void Dispose()

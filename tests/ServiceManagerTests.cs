@@ -62,7 +62,7 @@ namespace Backend.Tests
             return ServiceController.GetServices().Any(s => s.ServiceName == name);
         }
 
-        private static void InstallUtil(params string[] args)
+        internal static void InstallUtil(params string[] args)
         {
             string installUtil = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "installutil.exe");
             using (Process process = Process.Start(new ProcessStartInfo("mono", "\"" + installUtil + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\"")))

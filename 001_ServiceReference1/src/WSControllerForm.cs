@@ -1255,6 +1255,7 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
 			}
 
 			WSController.Start();
+			WSController.WaitForStatus(ServiceControllerStatus.Running);
             getConfig();
 		}
 
