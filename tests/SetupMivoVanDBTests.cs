@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel;
+using System.Linq;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO;
@@ -115,6 +117,51 @@ namespace Backend.Tests
                 count.Parameters.AddWithValue("@p", 7);
                 Assert.Equal(1, (int)count.ExecuteScalar());
             }
+        }
+    }
+
+    /// <summary>
+    /// SetupMivoVanDB's window: the connection check fills the four folders; closing asks first and
+    /// is refused while a restore runs. Its dialogs are answered like the server manager's, so not
+    /// beside those tests.
+    /// </summary>
+    [Collection("registry")]
+    public class SetupMivoVanDBFormTests : FormDriver, IClassFixture<SqlServerStandIn>
+    {
+        [Fact]
+        public void ConnectionCheckFillsTheFoldersAndClosingAsksAndWaitsForTheRestore()
+        {
+            string[] folders = null;
+            bool openWhileRestoring = false, openAfterNo = false, openAfterYes = true;
+            Run(() =>
+            {
+                var form = new Form1();
+                form.Show();
+                Call(form, "btn_testSQLConnection_Click");
+                folders = new[] { "tb_mneoDbMdfPath", "tb_mneoDbLdfPath", "tb_geoDbMdfPath", "tb_geoDbLdfPath" }.Select(n => Field<TextBox>(form, n).Text).ToArray();
+
+                // no mneodb.BAK beside the test host: the restore runs, then fails with its message
+                Call(form, "btn_initializeMneoDb_Click");
+                form.Close();
+                openWhileRestoring = form.Visible;
+                while (Field<BackgroundWorker>(form, "m_restoreMNeoDbWorker").IsBusy)
+                    Application.DoEvents();
+                Application.DoEvents();
+                form.Close();
+                openAfterNo = form.Visible;
+                form.Close();
+                openAfterYes = form.Visible;
+            }, Close, Close, Close, Yes);
+
+            Assert.Equal(Enumerable.Repeat(Functions.GetSqlExpressDataPath(SqlServerStandIn.Master), 4), folders);
+            Assert.True(openWhileRestoring);
+            Assert.True(openAfterNo);
+            Assert.False(openAfterYes);
+            Assert.Equal(4, m_shown.Count);
+            Assert.StartsWith("MivoVan Datenbank-Setup: Bitte warten", m_shown[0]);
+            Assert.StartsWith("Fehler beim Befüllen der Datenbank.: ", m_shown[1]);
+            Assert.StartsWith("MivoVan Datenbank-Setup: Sind Sie sicher", m_shown[2]);
+            Assert.Equal(m_shown[2], m_shown[3]);
         }
     }
 }
