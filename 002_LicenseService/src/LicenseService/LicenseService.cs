@@ -364,7 +364,8 @@ namespace LicenseService
             System.Transactions.Transaction ambient = System.Transactions.Transaction.Current;
             try
             {
-                // the same binding rule as the server manager's online activation
+                // net.tcp without security, as the server manager's LicenseCenter endpoint; any other
+                // address over http
                 Uri uri = new Uri(address);
                 System.ServiceModel.Channels.Binding binding = uri.Scheme == "net.tcp" ? (System.ServiceModel.Channels.Binding)new NetTcpBinding(SecurityMode.None) : new BasicHttpBinding();
                 EndpointAddress endpoint = string.IsNullOrEmpty(identity)
