@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.ServiceModel;
 using System.Threading;
@@ -150,19 +148,10 @@ namespace Backend.Tests
             return condition();
         }
 
-        public static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         public LicenseServiceHost()
         {
-            Address = "net.tcp://localhost:" + FreePort() + "/MivoVanLicenseService";
-            LicenseCenterAddress = "net.tcp://127.0.0.1:" + FreePort() + "/LicenseCenter";
+            Address = "net.tcp://localhost:" + UpdateServer.FreePort() + "/MivoVanLicenseService";
+            LicenseCenterAddress = "net.tcp://127.0.0.1:" + UpdateServer.FreePort() + "/LicenseCenter";
             m_licenseCenter = LicenseCenterStandIn.Program.Open(LicenseCenterAddress);
             m_host = new ServiceHost(typeof(LicenseService.LicenseService));
             m_host.AddServiceEndpoint(typeof(ILicenseService), Binding(), Address);
@@ -251,7 +240,7 @@ namespace Backend.Tests
         [Fact]
         public void GetNewLicenseFaultsWhenTheLicenceCenterIsUnreachable()
         {
-            string unreachable = "net.tcp://127.0.0.1:" + LicenseServiceHost.FreePort() + "/LicenseCenter";
+            string unreachable = "net.tcp://127.0.0.1:" + UpdateServer.FreePort() + "/LicenseCenter";
             m_registry.Set("licenseCenterAddress", unreachable);
             ILicenseService proxy = Connect().Proxy;
             proxy.updateLicenseCenterAddress();

@@ -31,8 +31,8 @@ namespace Backend.Tests
                 m_registry.Keep(name);
             }
             Directory.CreateDirectory(Path.Combine(m_dir, "MsSqlBackup"));
-            LicenseServiceRegistry.SetValue("Path", m_dir);
-            LicenseServiceRegistry.SetValue("ServerVersion", "26.1.0.0");
+            UpdateServer.SetRegistry("Path", m_dir);
+            UpdateServer.SetRegistry("ServerVersion", "26.1.0.0");
             // The task scheduler stand-in, with its tasks in this test's folder.
             string path = Environment.GetEnvironmentVariable("PATH");
             if (!path.Contains("stubs/schtasks"))
@@ -113,10 +113,10 @@ namespace Backend.Tests
         public void SettingsAreExportedAndImportedBack()
         {
             string file = Path.Combine(m_dir, "DorroLorConfig.xml");
-            LicenseServiceRegistry.SetValue("connectionString", "Data Source=127.0.0.1\\SQLEXPRESS;Initial Catalog=mneodb");
-            LicenseServiceRegistry.SetValue("licenseCenterAddress", "net.tcp://127.0.0.1:8734/LicenseCenter");
+            UpdateServer.SetRegistry("connectionString", "Data Source=127.0.0.1\\SQLEXPRESS;Initial Catalog=mneodb");
+            UpdateServer.SetRegistry("licenseCenterAddress", "net.tcp://127.0.0.1:8734/LicenseCenter");
             // The import needs the update service's key too, as the installer leaves it.
-            string updateKey = LicenseServiceRegistry.KeyPath.Replace("MivoVanLicenseService", "MivoVanUpdateService");
+            string updateKey = UpdateServer.RegistryPath.Replace("MivoVanLicenseService", "MivoVanUpdateService");
             object share;
             using (RegistryKey update = Registry.LocalMachine.CreateSubKey(updateKey))
             {
@@ -127,8 +127,8 @@ namespace Backend.Tests
             {
                 var form = new WSControllerForm();
                 typeof(WSControllerForm).GetMethod("exportRegistry", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { file });
-                LicenseServiceRegistry.SetValue("connectionString", "changed");
-                LicenseServiceRegistry.SetValue("licenseCenterAddress", "changed");
+                UpdateServer.SetRegistry("connectionString", "changed");
+                UpdateServer.SetRegistry("licenseCenterAddress", "changed");
                 typeof(WSControllerForm).GetMethod("importRegistry", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { file });
             }, Ok);
             string importedShare;
@@ -142,8 +142,8 @@ namespace Backend.Tests
             }
 
             Assert.Equal("MivoVanClient", importedShare);
-            Assert.Equal("Data Source=127.0.0.1\\SQLEXPRESS;Initial Catalog=mneodb", LicenseServiceRegistry.GetValue("connectionString"));
-            Assert.Equal("net.tcp://127.0.0.1:8734/LicenseCenter", LicenseServiceRegistry.GetValue("licenseCenterAddress"));
+            Assert.Equal("Data Source=127.0.0.1\\SQLEXPRESS;Initial Catalog=mneodb", UpdateServer.GetRegistry("connectionString"));
+            Assert.Equal("net.tcp://127.0.0.1:8734/LicenseCenter", UpdateServer.GetRegistry("licenseCenterAddress"));
             Assert.Contains("<Reg Key=\"connectionString\" Value=\"Data Source=127.0.0.1\\SQLEXPRESS;Initial Catalog=mneodb\" />", File.ReadAllText(file));
             Assert.Equal(new[] { "MivoVan-Servermanager: Einstellungen erfolgreich importiert." }, m_shown);
         }
@@ -153,14 +153,14 @@ namespace Backend.Tests
         {
             string file = Path.Combine(m_dir, "broken.xml");
             File.WriteAllText(file, "<DorroLorConfig><MivoVanLicenseService><Reg Key=\"username\"");
-            LicenseServiceRegistry.SetValue("username", "Muster GmbH");
+            UpdateServer.SetRegistry("username", "Muster GmbH");
             Run(() =>
             {
                 var form = new WSControllerForm();
                 typeof(WSControllerForm).GetMethod("importRegistry", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { file });
             }, Ok);
 
-            Assert.Equal("Muster GmbH", LicenseServiceRegistry.GetValue("username"));
+            Assert.Equal("Muster GmbH", UpdateServer.GetRegistry("username"));
             Assert.Equal(new[] { "MivoVan-Servermanager: Fehler beim Importieren der DorroLorConfig." }, m_shown);
         }
     }
@@ -174,7 +174,7 @@ namespace Backend.Tests
     {
         public const string Address = "net.tcp://localhost:8523/MivoVanLicenseService";
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "mivovan-" + Guid.NewGuid().ToString("N"));
-        public readonly string LicenseCenterAddress = "net.tcp://127.0.0.1:" + LicenseServiceHost.FreePort() + "/LicenseCenter";
+        public readonly string LicenseCenterAddress = "net.tcp://127.0.0.1:" + UpdateServer.FreePort() + "/LicenseCenter";
         private readonly System.ServiceModel.ServiceHost m_licenseCenter;
         private readonly RegistryValues m_registry = new RegistryValues();
         private readonly string[] m_programs = { "MivoVanLicenseService.exe", "MivoVanUpdateService.exe" };
@@ -194,7 +194,7 @@ namespace Backend.Tests
             m_registry.Set("licenseCenterDnsIdentity", "");
             m_registry.Set("connectionString", "Data Source=127.0.0.1\\SQLEXPRESS;Initial Catalog=mneodb");
             // No update server listens here: the update service's check only fails and is logged.
-            m_registry.Set("updateUrl", "http://127.0.0.1:" + LicenseServiceHost.FreePort() + "/");
+            m_registry.Set("updateUrl", "http://127.0.0.1:" + UpdateServer.FreePort() + "/");
             try
             {
                 foreach (string program in m_programs)
@@ -328,7 +328,7 @@ namespace Backend.Tests
         public void SettingsDialogsSaveAndTheServiceReloadsThem()
         {
             string stamp = Guid.NewGuid().ToString("N");
-            string unreachable = "net.tcp://127.0.0.1:" + LicenseServiceHost.FreePort() + "/LicenseCenter";
+            string unreachable = "net.tcp://127.0.0.1:" + UpdateServer.FreePort() + "/LicenseCenter";
             Run(() =>
             {
                 WSControllerForm form = Open();
@@ -350,7 +350,7 @@ namespace Backend.Tests
                 Run(() => Call(Open(), "btn_licenseServer_Click"), Fill("btn_save", "tb_address", m_server.LicenseCenterAddress));
                 Assert.True(LicenseServiceHost.WaitUntil(() => newLicense() == LicenseCenterStandIn.LicenseCenter.NoLicense));
             }
-            Assert.Equal("Data Source=db-" + stamp, LicenseServiceRegistry.GetValue("connectionString"));
+            Assert.Equal("Data Source=db-" + stamp, UpdateServer.GetRegistry("connectionString"));
             Assert.Equal(new[] { "Datenbankverbindung: ", "MivoVan Update-Server: ", "MivoVan Lizenz-Server: ", "MivoVan Lizenz-Server: " }, m_shown);
         }
 
@@ -375,7 +375,7 @@ namespace Backend.Tests
             Assert.Equal(new[] { "Online-Aktivierung: ", "Online-Aktivierung: " + refused, "Lizenz aktualisieren: ", "Lizenz aktualisieren: " + noLicence,
                 "Lizenzänderungen online aktualisieren: ", "Lizenzänderungen online aktualisieren: " + noLicence }, m_shown);
             // A refused activation leaves the licensee as it was.
-            Assert.Equal("Muster GmbH", LicenseServiceRegistry.GetValue("username"));
+            Assert.Equal("Muster GmbH", UpdateServer.GetRegistry("username"));
         }
     }
 }

@@ -24,10 +24,7 @@ namespace Backend.Tests
         public UpdateServer()
         {
             Directory.CreateDirectory(Folder);
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = FreePort();
             Url = "http://127.0.0.1:" + port + "/";
             m_process = Process.Start(new ProcessStartInfo("python3", "-m http.server " + port + " --bind 127.0.0.1")
             {
@@ -38,6 +35,21 @@ namespace Backend.Tests
             });
             m_process.ErrorDataReceived += (s, e) => { };
             m_process.BeginErrorReadLine();
+            WaitForPort(port, "update server");
+        }
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>Waits up to ten seconds until a server listens on the port of 127.0.0.1.</summary>
+        public static void WaitForPort(int port, string server)
+        {
             for (int i = 0; i < 100; i++)
             {
                 try
@@ -49,7 +61,7 @@ namespace Backend.Tests
                     Thread.Sleep(100);
                 }
             }
-            throw new InvalidOperationException("update server did not start");
+            throw new InvalidOperationException(server + " did not start");
         }
 
         /// <summary>Writes a file into the served folder and returns its MD5 as lower-case hex.</summary>
@@ -57,9 +69,22 @@ namespace Backend.Tests
         {
             string path = Path.Combine(Folder, name);
             File.WriteAllText(path, content);
+            return Md5(path);
+        }
+
+        public static string Md5(string path)
+        {
             using (var md5 = System.Security.Cryptography.MD5.Create())
             {
                 return BitConverter.ToString(md5.ComputeHash(File.ReadAllBytes(path))).Replace("-", "").ToLowerInvariant();
+            }
+        }
+
+        public static string GetRegistry(string name)
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(RegistryPath))
+            {
+                return key == null ? null : key.GetValue(name) as string;
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Data.SqlClient;
 using System.IO;
-using System.Security.Cryptography;
 using System.Text;
 using Xunit;
 using ZendeRex;
@@ -56,10 +55,7 @@ namespace Backend.Tests
                 zip.AddEntry("Server/setup.exe", "setup");
                 zip.Save(path);
             }
-            using (var md5 = MD5.Create())
-            {
-                return BitConverter.ToString(md5.ComputeHash(File.ReadAllBytes(path))).Replace("-", "").ToLowerInvariant();
-            }
+            return UpdateServer.Md5(path);
         }
 
         private ServerUpdater NewUpdater(string installedVersion)

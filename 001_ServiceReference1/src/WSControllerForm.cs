@@ -2247,7 +2247,7 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
         }
     }
 
-    private string GetRegistryValue(string path, string key)
+    internal static string GetRegistryValue(string path, string key)
     {
         string val = string.Empty;
 
@@ -2281,7 +2281,7 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
         return val ?? string.Empty;
     }
 
-    private void WriteRegistryValue(string path, string key, string value)
+    internal static void WriteRegistryValue(string path, string key, string value)
     {
         string registryPath = "Software\\" + path;
 

@@ -239,7 +239,7 @@ namespace QuaraVia
                 return;
             }
 
-            LicenseServiceRegistry.SetValue("username", tb_licensee.Text.Trim());
+            WSControllerForm.WriteRegistryValue("MivoVanLicenseService", "username", tb_licensee.Text.Trim());
             if (getNewLicenseThroughService(this.Owner as MivoVanLicenseServiceCallback ?? new NoCallback()))
             {
                 DialogResult = DialogResult.OK;

@@ -26,7 +26,7 @@ namespace QuaraVia
         /// </summary>
         public string GetBackupProgramPath()
         {
-            string installDir = LicenseServiceRegistry.GetValue("Path");
+            string installDir = WSControllerForm.GetRegistryValue("MivoVanLicenseService", "Path");
             if (string.IsNullOrEmpty(installDir))
             {
                 return null;

@@ -43,10 +43,10 @@ namespace QuaraVia
         {
             try
             {
-                LicenseServiceRegistry.SetValue(m_addressValueName, tb_address.Text.Trim());
+                WSControllerForm.WriteRegistryValue("MivoVanLicenseService", m_addressValueName, tb_address.Text.Trim());
                 if (m_identityValueName != null)
                 {
-                    LicenseServiceRegistry.SetValue(m_identityValueName, tb_identity.Text.Trim());
+                    WSControllerForm.WriteRegistryValue("MivoVanLicenseService", m_identityValueName, tb_identity.Text.Trim());
                 }
             }
             catch (Exception fault)
@@ -157,7 +157,7 @@ namespace QuaraVia
     public class db : ServerSettingsForm
     {
         public db()
-            : base("Datenbankverbindung", "Verbindung", "connectionString", LicenseServiceRegistry.GetValue("connectionString"), null, null, proxy => proxy.updateConnectionString())
+            : base("Datenbankverbindung", "Verbindung", "connectionString", WSControllerForm.GetRegistryValue("MivoVanLicenseService", "connectionString"), null, null, proxy => proxy.updateConnectionString())
         {
         }
     }
@@ -168,7 +168,7 @@ namespace QuaraVia
     public class UpdateServer : ServerSettingsForm
     {
         public UpdateServer()
-            : base("MivoVan Update-Server", "Update-URL", "updateUrl", LicenseServiceRegistry.GetValue("updateUrl"), null, null, proxy => proxy.updateUpdateUrl())
+            : base("MivoVan Update-Server", "Update-URL", "updateUrl", WSControllerForm.GetRegistryValue("MivoVanLicenseService", "updateUrl"), null, null, proxy => proxy.updateUpdateUrl())
         {
         }
     }
@@ -192,7 +192,7 @@ namespace QuaraVia
     public class um : ServerSettingsForm
     {
         public um()
-            : base("UM-Server", "Adresse", "umAddress", LicenseServiceRegistry.GetValue("umAddress"), "umDnsIdentity", LicenseServiceRegistry.GetValue("umDnsIdentity"), proxy => proxy.updateUMAddress())
+            : base("UM-Server", "Adresse", "umAddress", WSControllerForm.GetRegistryValue("MivoVanLicenseService", "umAddress"), "umDnsIdentity", WSControllerForm.GetRegistryValue("MivoVanLicenseService", "umDnsIdentity"), proxy => proxy.updateUMAddress())
         {
         }
     }
