@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.IO;
 using System.Reflection;
 using System.ServiceModel;
 using System.Threading;
@@ -286,6 +287,35 @@ namespace Backend.Tests
             Assert.False(proxy.ForceKickClient("client-a"));
             proxy.broadcastMessage("Server restarts at 18:00");
             Assert.False(client.WaitFor("Message MivoVanLicenseService: Server restarts at 18:00"));
+        }
+
+        [Fact]
+        public void TryLoginPointsAClientTheVersionLookupDoesNotAllowToTheNewestAllowedClient()
+        {
+            string dir = SqlServerStandIn.TempFolder();
+            Directory.CreateDirectory(Path.Combine(dir, RalbeRen.Core.FileShareName));
+            File.WriteAllText(Path.Combine(dir, RalbeRen.Core.FileShareName, "mneo_server_version_26.xml"),
+                "<DorroLorLookup><DorroLor><version>26.1.0.0</version>" +
+                "<allowedClientVersion md5=\"00\" url=\"http://127.0.0.1/MivoVanClient_1_2_0_0.exe\">1.2.0.0</allowedClientVersion>" +
+                "<allowedClientVersion md5=\"00\" url=\"http://127.0.0.1/MivoVanClient_1_1_0_0.exe\">1.1.0.0</allowedClientVersion>" +
+                "</DorroLor></DorroLorLookup>");
+            m_registry.Set("Path", dir);
+            m_registry.Set("ServerVersion", "26.1.0.0");
+            ILicenseService proxy = Connect().Proxy;
+            bool clientIncompatible, maxClientReached;
+            string recommendedClientDownload;
+
+            Assert.False(proxy.tryLogin("client-a", new Version(0, 1, 0, 0), out clientIncompatible, out recommendedClientDownload, out maxClientReached));
+            Assert.True(clientIncompatible);
+            Assert.Equal("http://127.0.0.1/MivoVanClient_1_2_0_0.exe", recommendedClientDownload);
+            Assert.False(maxClientReached);
+
+            // An allowed client reaches the seat check, and finds no seat without a licence.
+            Assert.False(proxy.tryLogin("client-a", new Version(1, 2, 0, 0), out clientIncompatible, out recommendedClientDownload, out maxClientReached));
+            Assert.False(clientIncompatible);
+            Assert.Equal(string.Empty, recommendedClientDownload);
+            Assert.True(maxClientReached);
+            Directory.Delete(dir, true);
         }
 
         [Fact]

@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.IO;
 using System.Linq;
 using System.ServiceModel;
+using System.Xml;
 using LicenseService.DataLayer;
 using Microsoft.Win32;
 
@@ -686,9 +688,49 @@ namespace LicenseService
 
         public bool tryLogin(string ClientID, System.Version clientVersion, out bool clientIncompatible, out string recommendedClientDownload, out bool maxClientReached)
         {
-            clientIncompatible = false;
+            recommendedClientDownload = newerClientDownload(clientVersion);
+            clientIncompatible = recommendedClientDownload != null;
+            if (clientIncompatible)
+            {
+                maxClientReached = false;
+                return false;
+            }
             recommendedClientDownload = string.Empty;
             return registerClient(ClientID, out maxClientReached);
+        }
+
+        /// <summary>
+        /// The url of the newest client that the update service's version lookup (in its download
+        /// folder) allows for the installed server version, if clientVersion is not among them;
+        /// null if it is, or the lookup or the server version's entry is missing.
+        /// </summary>
+        private static string newerClientDownload(System.Version clientVersion)
+        {
+            string file = Path.Combine(getRegistryString("Path"), RalbeRen.Core.FileShareName, "mneo_server_version_26.xml");
+            if (!File.Exists(file))
+                return null;
+            XmlDocument lookup = new XmlDocument();
+            lookup.XmlResolver = null;
+            lookup.Load(file);
+            XmlNode serverVersionNode = lookup.SelectSingleNode("/DorroLorLookup/DorroLor[version = '" + getRegistryString("ServerVersion") + "']");
+            if (serverVersionNode == null)
+                return null;
+            System.Version maxVersion = null;
+            string url = null;
+            foreach (XmlNode n in serverVersionNode.SelectNodes("allowedClientVersion"))
+            {
+                System.Version ver;
+                if (!System.Version.TryParse(n.InnerText, out ver))
+                    continue;
+                if (ver == clientVersion)
+                    return null;
+                if (maxVersion == null || ver > maxVersion)
+                {
+                    maxVersion = ver;
+                    url = n.Attributes["url"].Value;
+                }
+            }
+            return url;
         }
 
         public bool tryLogin2(string ClientID, System.Version clientVersion, out bool clientIncompatible, out string recommendedClientDownload, out bool maxClientReached, out int featurePacketNumber, out string featurePacketName, out int maxCompanies, out bool storageModulAvailable, out bool acquisitionBotAvailabel, out System.Collections.Generic.List<int> features)
