@@ -13,9 +13,8 @@
 #   CONFIGURATION           the build to install (Debug)
 #   UPDATE_PORT             port of the update server on 127.0.0.1 (8000): updateUrl
 #   LICENSE_CENTER_ADDRESS  the licence center (net.tcp://127.0.0.1:8734/LicenseCenter)
-#   SA_PASSWORD             password of the database user sa (empty): connectionString
-#   SERVER_VERSION          ServerVersion while the licence service isn't built (26.1.0.0); once
-#                           MivoVanLicenseService.exe is installed its assembly version is used
+#   SA_PASSWORD             password of the database user sa (the SQL Server stand-in's:
+#                           $MSSQL_SA_PASSWORD, else <sa-password>): connectionString
 set -e
 REPO="$(cd "$(dirname "$0")/.." && pwd)"
 UNINSTALL=
@@ -27,11 +26,9 @@ export INSTALL_DIR="$(realpath -m "${1:-${MIVOVAN_DIR:-/opt/MivoVan}}")"
 CONFIGURATION="${CONFIGURATION:-Debug}"
 export UPDATE_URL="http://127.0.0.1:${UPDATE_PORT:-8000}/"
 export LICENSE_CENTER_ADDRESS="${LICENSE_CENTER_ADDRESS:-net.tcp://127.0.0.1:8734/LicenseCenter}"
-export CONNECTION_STRING="Data Source=127.0.0.1\\SQLEXPRESS;Initial Catalog=mneodb;User ID=sa;Password=${SA_PASSWORD:-}"
-export SERVER_VERSION="${SERVER_VERSION:-26.1.0.0}"
+export CONNECTION_STRING="Data Source=127.0.0.1\\SQLEXPRESS;Initial Catalog=mneodb;User ID=sa;Password=${SA_PASSWORD:-${MSSQL_SA_PASSWORD:-<sa-password>}}"
 
 # The parts whose programs are installed, and the service programs among them, in install order.
-# The licence service (002) is installed here as soon as it builds.
 PARTS="001_ServiceReference1 002_LicenseService 003_ZendeRex 004_MivoVanUpdateService"
 SERVICES="MivoVanLicenseService.exe MivoVanUpdateService.exe"
 INSTALLUTIL="$REPO/stubs/installutil/bin/$CONFIGURATION/net48/installutil.exe"
@@ -72,7 +69,7 @@ var software = Environment.Is64BitOperatingSystem ? @"Software\Wow6432Node\" : @
 var licenseService = System.IO.Path.Combine(Environment.GetEnvironmentVariable("INSTALL_DIR"), "MivoVanLicenseService.exe");
 var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(software + "MivoVanLicenseService");
 key.SetValue("Path", Environment.GetEnvironmentVariable("INSTALL_DIR"));
-key.SetValue("ServerVersion", System.IO.File.Exists(licenseService) ? System.Reflection.AssemblyName.GetAssemblyName(licenseService).Version.ToString() : Environment.GetEnvironmentVariable("SERVER_VERSION"));
+key.SetValue("ServerVersion", System.Reflection.AssemblyName.GetAssemblyName(licenseService).Version.ToString());
 key.SetValue("updateUrl", Environment.GetEnvironmentVariable("UPDATE_URL"));
 key.SetValue("licenseCenterAddress", Environment.GetEnvironmentVariable("LICENSE_CENTER_ADDRESS"));
 key.SetValue("connectionString", Environment.GetEnvironmentVariable("CONNECTION_STRING"));
