@@ -28,7 +28,11 @@ namespace Backend.Tests
             var thread = new Thread(() =>
             {
                 var handled = new HashSet<Form>();
-                var timer = new System.Windows.Forms.Timer { Interval = 100 };
+                // At a user's pace. Mono's net.tcp listener waits 100 ms before each accept and closes
+                // a one-call session after two 50 ms receive waits; a dialog's session opened 100 ms
+                // after the one before is accepted while that one closes, and Mono then drops the new
+                // connection unanswered (its duplicate-client check reads the closing socket's peer).
+                var timer = new System.Windows.Forms.Timer { Interval = 500 };
                 timer.Tick += (s, e) =>
                 {
                     foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())

@@ -144,8 +144,14 @@ namespace Backend.Tests
         /// </summary>
         public static bool WaitUntil(Func<bool> condition)
         {
-            for (int i = 0; i < 50 && !condition(); i++)
+            // Not asked again once it holds: an ask can open a session (getNewLicense, one with the
+            // licence center), and one right behind another is what Mono's listener loses (FormDriver).
+            for (int i = 0; i < 50; i++)
+            {
+                if (condition())
+                    return true;
                 Thread.Sleep(100);
+            }
             return condition();
         }
 
