@@ -27,17 +27,20 @@ namespace Backend.Tests
             var queue = new Queue<Action<Form>>(answers);
             var thread = new Thread(() =>
             {
+                var seen = new HashSet<Form>();
                 var handled = new HashSet<Form>();
                 // At a user's pace. Mono's net.tcp listener waits 100 ms before each accept and closes
                 // a one-call session after two 50 ms receive waits; a dialog's session opened 100 ms
                 // after the one before is accepted while that one closes, and Mono then drops the new
                 // connection unanswered (its duplicate-client check reads the closing socket's peer).
+                // So a dialog is answered on the tick after the one that first sees it, no sooner
+                // than one interval after it opened, whatever ran before it on this thread.
                 var timer = new System.Windows.Forms.Timer { Interval = 500 };
                 timer.Tick += (s, e) =>
                 {
                     foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
                     {
-                        if (f.Modal && f.Visible && handled.Add(f))
+                        if (f.Modal && f.Visible && !seen.Add(f) && handled.Add(f))
                         {
                             FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
                             m_shown.Add(f.Text + ": " + (text != null ? text.GetValue(f) : ""));
