@@ -106,6 +106,7 @@ namespace Backend.Tests
             // Uninstalling stops it and unlists it.
             InstallUtil("/u", m_program);
             m_installed = false;
+            controller.Refresh();
             Assert.Equal(ServiceControllerStatus.Stopped, controller.Status);
             Assert.False(IsListed(Name));
             Assert.False(IsListed("MivoVanNoSuchService"));

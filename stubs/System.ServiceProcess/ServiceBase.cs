@@ -2,7 +2,8 @@
 // the services as mono-service does. It keeps the lock file /tmp/<service name>.lock with the
 // process's PID, the service's status and whether it can pause (ServiceController reads it), and
 // turns signals into the service manager's controls: TERM stops (OnStop; a system shutdown sends
-// TERM too), USR1 pauses (OnPause), USR2 continues (OnContinue). Only the members this suite calls.
+// TERM too), USR1 pauses (OnPause), USR2 continues (OnContinue). A service whose OnStart throws is
+// reported Stopped and its process ends, as Windows' ServiceBase does. Only the members this suite calls.
 using System.ComponentModel;
 using System.IO;
 using Mono.Unix;
@@ -63,7 +64,16 @@ namespace System.ServiceProcess
             foreach (ServiceBase service in services)
             {
                 service.SetStatus(ServiceControllerStatus.StartPending);
-                service.OnStart(new string[0]);
+                try
+                {
+                    service.OnStart(new string[0]);
+                }
+                catch (Exception e)
+                {
+                    Console.Error.WriteLine("Service " + service.ServiceName + " cannot be started. " + e);
+                    service.SetStatus(ServiceControllerStatus.Stopped);
+                    return;
+                }
                 service.SetStatus(ServiceControllerStatus.Running);
             }
             while (true)

@@ -2,8 +2,9 @@
 // that ServiceInstaller registered under HKLM\SYSTEM\CurrentControlSet\Services in Mono's
 // registry; a started service is a mono process hosted by ServiceBase.Run, which keeps its PID,
 // its status and whether it can pause in the lock file /tmp/<service name>.lock. No lock file, or
-// one whose process is gone, means Stopped. Controls are signals: TERM stops, USR1 pauses, USR2
-// continues. Only this machine, and only the members this suite calls.
+// one whose process is gone, means Stopped. As Windows' ServiceController, a controller keeps the
+// status it read until Refresh (WaitForStatus refreshes). Controls are signals: TERM stops, USR1
+// pauses, USR2 continues. Only this machine, and only the members this suite calls.
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
@@ -45,29 +46,43 @@ namespace System.ServiceProcess
             ServiceName = name;
         }
 
-        public string ServiceName { get; set; }
+        private string m_serviceName;
+        private string[] m_state;
+        private bool m_stateRead;
+
+        public string ServiceName
+        {
+            get { return m_serviceName; }
+            set { m_serviceName = value; Refresh(); }
+        }
 
         public string DisplayName => (string)ReadRegistry("DisplayName") ?? ServiceName;
+
+        /// <summary>The lock file's lines as last read (null: Stopped).</summary>
+        private string[] State
+        {
+            get
+            {
+                if (!m_stateRead)
+                {
+                    m_state = ReadLockFile(ServiceName);
+                    m_stateRead = true;
+                }
+                return m_state;
+            }
+        }
 
         public ServiceControllerStatus Status
         {
             get
             {
-                string[] state = ReadLockFile(ServiceName);
-                return state == null ? ServiceControllerStatus.Stopped : (ServiceControllerStatus)Enum.Parse(typeof(ServiceControllerStatus), state[1]);
+                return State == null ? ServiceControllerStatus.Stopped : (ServiceControllerStatus)Enum.Parse(typeof(ServiceControllerStatus), State[1]);
             }
         }
 
         public bool CanStop => Status == ServiceControllerStatus.Running || Status == ServiceControllerStatus.Paused;
 
-        public bool CanPauseAndContinue
-        {
-            get
-            {
-                string[] state = ReadLockFile(ServiceName);
-                return state != null && bool.Parse(state[2]);
-            }
-        }
+        public bool CanPauseAndContinue => State != null && bool.Parse(State[2]);
 
         public ServiceController[] ServicesDependedOn => ((string[])ReadRegistry("DependOnService") ?? new string[0]).Select(name => new ServiceController(name)).ToArray();
 
@@ -103,12 +118,13 @@ namespace System.ServiceProcess
         /// Starts the stopped services this one depends on first, as Windows does (one that isn't
         /// installed fails the start), then runs the installed program with mono in its own
         /// session, so that it outlives its starter; its output goes to /tmp/&lt;service name&gt;.out.
-        /// Returns once the service has taken its lock file.
+        /// Returns once the service has written its lock file (a stopped service's is stale), also
+        /// when its start then fails.
         /// </summary>
         public void Start()
         {
             string path = (string)ReadRegistry("ImagePath");
-            if (path == null || Status != ServiceControllerStatus.Stopped)
+            if (path == null || new ServiceController(ServiceName).Status != ServiceControllerStatus.Stopped)
             {
                 throw new InvalidOperationException("Cannot start service " + ServiceName + " on computer '.'.");
             }
@@ -125,23 +141,29 @@ namespace System.ServiceProcess
                 UseShellExecute = false,
                 WorkingDirectory = Path.GetDirectoryName(path),
             };
+            File.Delete(LockFile(ServiceName));
             Process.Start(startInfo).WaitForExit();
-            Wait(() => Status != ServiceControllerStatus.Stopped, StartTimeout, "Cannot start service " + ServiceName + " on computer '.'.");
+            Wait(() => File.Exists(LockFile(ServiceName)), StartTimeout, "Cannot start service " + ServiceName + " on computer '.'.");
         }
 
         public void Stop()
         {
-            Signal(Signum.SIGTERM, CanStop, "stop");
+            Signal(Signum.SIGTERM, s => s.CanStop, "stop");
         }
 
         public void Pause()
         {
-            Signal(Signum.SIGUSR1, Status == ServiceControllerStatus.Running && CanPauseAndContinue, "pause");
+            Signal(Signum.SIGUSR1, s => s.Status == ServiceControllerStatus.Running && s.CanPauseAndContinue, "pause");
         }
 
         public void Continue()
         {
-            Signal(Signum.SIGUSR2, Status == ServiceControllerStatus.Paused && CanPauseAndContinue, "continue");
+            Signal(Signum.SIGUSR2, s => s.Status == ServiceControllerStatus.Paused && s.CanPauseAndContinue, "continue");
+        }
+
+        public void Refresh()
+        {
+            m_stateRead = false;
         }
 
         public void WaitForStatus(ServiceControllerStatus desiredStatus)
@@ -151,7 +173,7 @@ namespace System.ServiceProcess
 
         public void WaitForStatus(ServiceControllerStatus desiredStatus, TimeSpan timeout)
         {
-            Wait(() => Status == desiredStatus, timeout, "Time out has expired and the operation has not been completed.");
+            Wait(() => { Refresh(); return Status == desiredStatus; }, timeout, "Time out has expired and the operation has not been completed.");
         }
 
         private static void Wait(Func<bool> done, TimeSpan timeout, string message)
@@ -167,14 +189,15 @@ namespace System.ServiceProcess
             }
         }
 
-        private void Signal(Signum signal, bool accepted, string control)
+        /// <summary>The service manager accepts a control on the service's state now, not on this controller's last read.</summary>
+        private void Signal(Signum signal, Func<ServiceController, bool> accepts, string control)
         {
-            string[] state = ReadLockFile(ServiceName);
-            if (!accepted || state == null)
+            var now = new ServiceController(ServiceName);
+            if (now.State == null || !accepts(now))
             {
                 throw new InvalidOperationException("Cannot " + control + " " + ServiceName + " service on computer '.'.");
             }
-            Syscall.kill(int.Parse(state[0]), signal);
+            Syscall.kill(int.Parse(now.State[0]), signal);
         }
 
         private object ReadRegistry(string name)
