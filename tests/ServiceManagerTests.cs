@@ -1,9 +1,10 @@
 using System;
+using System.Collections;
+using System.Configuration.Install;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.ServiceProcess;
-using Microsoft.Win32;
 using Xunit;
 
 namespace Backend.Tests
@@ -40,11 +41,6 @@ namespace Backend.Tests
                 "</DorroLor></DorroLorLookup>");
             UpdateServer.SetRegistry("ServerVersion", "26.1.0.0");
             UpdateServer.SetRegistry("updateUrl", m_server.Url);
-            // The service reads them in its own process, and Mono writes registry changes out later.
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(UpdateServer.RegistryPath, true))
-            {
-                key.Flush();
-            }
         }
 
         public void Dispose()
@@ -75,6 +71,19 @@ namespace Backend.Tests
             }
         }
 
+        internal static string ProcessId(string service)
+        {
+            return File.ReadAllLines("/tmp/" + service + ".lock")[0];
+        }
+
+        /// <summary>An upgrade's Commit, as the Windows installer runs it: the old product's code in the context.</summary>
+        internal static void Commit(Installer installer)
+        {
+            installer.Context = new InstallContext();
+            installer.Context.Parameters["OldProductCode"] = "{00000000-0000-0000-0000-000000000001}";
+            installer.Commit(new Hashtable());
+        }
+
         [Fact]
         public void InstalledServiceIsListedStartsWithItsCheckAndStops()
         {
@@ -83,12 +92,12 @@ namespace Backend.Tests
             InstallUtil(m_program);
             m_installed = true;
 
-            // Listed, and started by the ProjectInstaller's Commit; its client check ran at start.
+            // Listed, and started by the ProjectInstaller's Commit; its client check runs at start.
             ServiceController controller = ServiceController.GetServices(".").Single(s => s.ServiceName == Name);
             controller.WaitForStatus(ServiceControllerStatus.Running, Timeout);
-            string log = File.ReadAllText(Path.Combine(m_installDir, "MivoVanClient", "log.txt"));
-            Assert.Contains("Installed Server Version found: 26.1.0.0", log);
-            Assert.Contains("new client version successfully downloaded and validated.", log);
+            string log = Path.Combine(m_installDir, "MivoVanClient", "log.txt");
+            Assert.True(LicenseServiceHost.WaitUntil(() => File.Exists(log) && File.ReadAllText(log).Contains("new client version successfully downloaded and validated.")));
+            Assert.Contains("Installed Server Version found: 26.1.0.0", File.ReadAllText(log));
             Assert.True(File.Exists(Path.Combine(m_installDir, "MivoVanClient", "MivoVanClient_26_0_1_0.exe")));
 
             // The update service doesn't accept pause (no CanPauseAndContinue): Windows refuses it.
@@ -103,6 +112,12 @@ namespace Backend.Tests
             controller.Start();
             controller.WaitForStatus(ServiceControllerStatus.Running, Timeout);
 
+            // An upgrade's Commit restarts the running service.
+            string pid = ProcessId(Name);
+            Commit(new MivoVanUpdateService.ProjectInstaller());
+            controller.WaitForStatus(ServiceControllerStatus.Running, Timeout);
+            Assert.NotEqual(pid, ProcessId(Name));
+
             // Uninstalling stops it and unlists it.
             InstallUtil("/u", m_program);
             m_installed = false;
@@ -110,6 +125,28 @@ namespace Backend.Tests
             Assert.Equal(ServiceControllerStatus.Stopped, controller.Status);
             Assert.False(IsListed(Name));
             Assert.False(IsListed("MivoVanNoSuchService"));
+        }
+
+        [Fact]
+        public void ServiceRunsWhileItsCheckAtStartWaitsForASlowUpdateServer()
+        {
+            // An update server that takes the connection and does not answer.
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                UpdateServer.SetRegistry("updateUrl", "http://" + listener.LocalEndpoint + "/");
+                InstallUtil(m_program);
+                m_installed = true;
+
+                new ServiceController(Name).WaitForStatus(ServiceControllerStatus.Running, Timeout);
+                string log = Path.Combine(m_installDir, "MivoVanClient", "log.txt");
+                Assert.True(LicenseServiceHost.WaitUntil(() => File.Exists(log) && File.ReadAllText(log).Contains("Installed Server Version found: 26.1.0.0")));
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
     }
 }

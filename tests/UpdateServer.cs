@@ -93,6 +93,8 @@ namespace Backend.Tests
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(RegistryPath))
             {
                 key.SetValue(name, value);
+                // A service reads it in its own process, and Mono writes registry changes out later.
+                key.Flush();
             }
         }
 

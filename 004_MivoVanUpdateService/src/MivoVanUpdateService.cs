@@ -32,9 +32,10 @@ namespace MivoVanUpdateService
         protected override void OnStart(string[] args)
         {
             // The timer starts before the first check, so the six-hour cycle counts from service
-            // start, not from when that check finishes.
+            // start, not from when that check finishes. The check runs beside the start, which
+            // must not wait for a download.
             m_timer.Start();
-            checkForClientUpdates();
+            System.Threading.Tasks.Task.Run(() => checkForClientUpdates());
         }
 
         protected override void OnStop()

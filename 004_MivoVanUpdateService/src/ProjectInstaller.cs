@@ -101,6 +101,7 @@ namespace MivoVanUpdateService
                 {
                     serviceController.ServiceName = "MivoVanUpdateService";
                     serviceController.Stop();
+                    serviceController.WaitForStatus(ServiceControllerStatus.Stopped);
                 }
             }
         }
