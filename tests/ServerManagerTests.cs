@@ -248,36 +248,92 @@ namespace Backend.Tests
             return form;
         }
 
+        /// <summary>The start, stop and third button enabled (S, T, P, or -) and the service's status.</summary>
+        private static string State(Form form, string start, string stop, string third, string service)
+        {
+            return (Field<Button>(form, start).Enabled ? "S" : "-") + (Field<Button>(form, stop).Enabled ? "T" : "-")
+                + (Field<Button>(form, third).Enabled ? "P" : "-") + new ServiceController(service).Status;
+        }
+
         [Fact]
         public void ServicesAreStoppedStartedPausedContinuedAndTheUpdateServiceRestarted()
         {
             string log = Path.Combine(m_server.Dir, "MivoVanClient", "log.txt");
-            Func<int> checks = () => Regex.Matches(File.ReadAllText(log), "Looking for new client version").Count;
+            Func<int> checks = () => File.Exists(log) ? Regex.Matches(File.ReadAllText(log), "Looking for new client version").Count : 0;
+            // the check at the install's start has begun
+            Assert.True(LicenseServiceHost.WaitUntil(() => checks() > 0));
             int checksBefore = checks();
             var states = new List<string>();
             Run(() =>
             {
                 WSControllerForm form = Open();
-                Func<string, string, string, string, string> state = (start, stop, third, service) => (Field<Button>(form, start).Enabled ? "S" : "-") + (Field<Button>(form, stop).Enabled ? "T" : "-")
-                    + (Field<Button>(form, third).Enabled ? "P" : "-") + new ServiceController(service).Status;
                 foreach (string handler in new[] { "ButtonStop_Click", "ButtonStart_Click", "ButtonPause_Click", "ButtonStart_Click" })
                 {
                     Call(form, handler);
-                    states.Add(state("ButtonStart", "ButtonStop", "ButtonPause", "MivoVanLicenseService"));
+                    states.Add(State(form, "ButtonStart", "ButtonStop", "ButtonPause", "MivoVanLicenseService"));
                 }
-                foreach (string handler in new[] { "btn_updateServiceStop_Click", "btn_updateServiceStart_Click", "btn_updateServiceRestart_Click" })
+                // The update service checks for a client at each start; the next step waits for the check
+                // to begin, for a stop right after a start ends the check with the service.
+                string[] handlers = { "btn_updateServiceStop_Click", "btn_updateServiceStart_Click", "btn_updateServiceRestart_Click", "", "btn_refresh_Click", "btn_updateServiceStart_Click" };
+                int[] checksAfter = { 0, 1, 2, 2, 2, 3 };
+                for (int i = 0; i < handlers.Length; i++)
                 {
-                    Call(form, handler);
-                    states.Add(state("btn_updateServiceStart", "btn_updateServiceStop", "btn_updateServiceRestart", "MivoVanUpdateService"));
+                    // "": the update service is stopped outside the window, which shows it at its refresh
+                    if (handlers[i] == "")
+                    {
+                        var update = new ServiceController("MivoVanUpdateService");
+                        update.Stop();
+                        update.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(60));
+                        continue;
+                    }
+                    Call(form, handlers[i]);
+                    states.Add(State(form, "btn_updateServiceStart", "btn_updateServiceStop", "btn_updateServiceRestart", "MivoVanUpdateService"));
+                    Assert.True(LicenseServiceHost.WaitUntil(() => checks() == checksBefore + checksAfter[i]), handlers[i]);
                 }
                 form.Close();
             });
 
-            Assert.Equal(new[] { "S--Stopped", "-TPRunning", "ST-Paused", "-TPRunning", "S--Stopped", "-TPRunning", "-TPRunning" }, states);
-            // The update service checks for a client at each start: the start and the restart.
-            Assert.Equal(checksBefore + 2, checks());
+            Assert.Equal(new[] { "S--Stopped", "-TPRunning", "ST-Paused", "-TPRunning", "S--Stopped", "-TPRunning", "-TPRunning", "S--Stopped", "-TPRunning" }, states);
             // Reading the licence after the start and the continue reached the service.
             Assert.Empty(m_shown);
+        }
+
+        [Fact]
+        public void LicenceServiceThatFailsToStartIsReportedAndLeftStopped()
+        {
+            var states = new List<string>();
+            // Another program holds the licence service's port.
+            var port = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Any, 8523);
+            Run(() =>
+            {
+                WSControllerForm form = Open();
+                Call(form, "ButtonStop_Click");
+                port.Start();
+                try
+                {
+                    Call(form, "ButtonStart_Click");
+                }
+                finally
+                {
+                    port.Stop();
+                }
+                states.Add(State(form, "ButtonStart", "ButtonStop", "ButtonPause", "MivoVanLicenseService"));
+                Call(form, "ButtonStart_Click");
+                states.Add(State(form, "ButtonStart", "ButtonStop", "ButtonPause", "MivoVanLicenseService"));
+                form.Close();
+            });
+
+            Assert.Equal(new[] { "S--Stopped", "-TPRunning" }, states);
+            Assert.Equal(new[] { "MivoVan-Servermanager: Der Dienst MivoVanLicenseService konnte nicht gestartet werden." }, m_shown);
+        }
+
+        [Fact]
+        public void UpgradeCommitRestartsTheLicenceService()
+        {
+            string pid = ServiceManagerTests.ProcessId("MivoVanLicenseService");
+            ServiceManagerTests.Commit(new LicenseService.ProjectInstaller());
+            new ServiceController("MivoVanLicenseService").WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(60));
+            Assert.NotEqual(pid, ServiceManagerTests.ProcessId("MivoVanLicenseService"));
         }
 
         [Fact]

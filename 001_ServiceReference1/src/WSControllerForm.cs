@@ -998,9 +998,8 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
 
         try
         {
-            // The key is opened with write access. If write access is denied, the exception lands
-            // in the catch, the version stays null and an error box appears.
-            RegKey = Registry.LocalMachine.OpenSubKey(m_registryPathLicenseServer, true);
+            // The key is opened for reading only, so a user without write access reads it too.
+            RegKey = Registry.LocalMachine.OpenSubKey(m_registryPathLicenseServer, false);
 
             if (RegKey != null)
             {
@@ -1059,7 +1058,7 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
         }
         catch (Exception)
         {
-            m_installedServerVersion = null;
+            lizenzDatei = string.Empty;
             MessageBox.Show("Fehler beim Auslesen der Lizenzinformationen", "MivoVan-Servermanager", MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
         finally
@@ -1075,14 +1074,15 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
 
     private void getConfig()
     {
+        MivoVanLicenseServiceClient proxy = null;
         try
         {
             // create proxy for license server
-            var proxy = new MivoVanLicenseServiceClient(new InstanceContext(this));
+            proxy = new MivoVanLicenseServiceClient(new InstanceContext(this));
             proxy.Open();
 
             // Every value below is a separate call on the same open channel. Any failure skips the
-            // rest of the calls and the Close.
+            // rest of the calls and the Close; the catch aborts the channel.
             bool keyValue = proxy.isLicenseKeyValid();
 
             if (keyValue)
@@ -1127,6 +1127,8 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
         }
         catch (Exception fault)
         {
+            if (proxy != null)
+                proxy.Abort();
             // The full exception text is appended so the cause is visible in the message box.
             MessageBox.Show("Der Lizenzserver ist nicht erreichbar." + Environment.NewLine + "Bitte stellen Sie sicher, dass der Lizenzserver-Dienst läuft." + fault.ToString() , "Der Lizenzserver ist nicht erreichbar", MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
@@ -1135,7 +1137,8 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
     private void SetButtonStatus()
     {
         // Sets which buttons are enabled for the current state of each service. The pending
-        // branches block on WaitForStatus with no timeout until the target state is reached.
+        // branches block on WaitForStatus with no timeout until the target state is reached, and
+        // then enable the buttons of that state.
         if (WSController.Status == ServiceControllerStatus.Running){
             if (WSController.CanPauseAndContinue) {
 				ButtonPause.Enabled = true;
@@ -1155,14 +1158,14 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
 			ButtonStop.Enabled = false;
 		} else if (WSController.Status == ServiceControllerStatus.StartPending) {
 			WSController.WaitForStatus(ServiceControllerStatus.Running);
-			ButtonStart.Enabled = true;
-			ButtonPause.Enabled = false;
-			ButtonStop.Enabled = false;
+			ButtonStart.Enabled = false;
+			ButtonPause.Enabled = WSController.CanPauseAndContinue;
+			ButtonStop.Enabled = true;
 		} else if (WSController.Status == ServiceControllerStatus.PausePending) {
 			WSController.WaitForStatus(ServiceControllerStatus.Paused);
 			ButtonStart.Enabled = true;
 			ButtonPause.Enabled = false;
-			ButtonStop.Enabled = false;
+			ButtonStop.Enabled = true;
 		} else if (WSController.Status == ServiceControllerStatus.StopPending) {
 			WSController.WaitForStatus(ServiceControllerStatus.Stopped);
 			ButtonStart.Enabled = true;
@@ -1195,15 +1198,15 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
             else if (updateServiceController.Status == ServiceControllerStatus.StartPending)
             {
                 updateServiceController.WaitForStatus(ServiceControllerStatus.Running);
-                btn_updateServiceStart.Enabled = true;
-                btn_updateServiceStop.Enabled = false;
+                btn_updateServiceStart.Enabled = false;
+                btn_updateServiceStop.Enabled = true;
                 btn_updateServiceRestart.Enabled = true;
             }
             else if (updateServiceController.Status == ServiceControllerStatus.PausePending)
             {
                 updateServiceController.WaitForStatus(ServiceControllerStatus.Paused);
                 btn_updateServiceStart.Enabled = true;
-                btn_updateServiceStop.Enabled = false;
+                btn_updateServiceStop.Enabled = true;
                 btn_updateServiceRestart.Enabled = false;
             }
             else if (updateServiceController.Status == ServiceControllerStatus.StopPending)
@@ -1255,7 +1258,11 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
 			}
 
 			WSController.Start();
-			WSController.WaitForStatus(ServiceControllerStatus.Running);
+			if (!WaitForStart(WSController))
+			{
+				SetButtonStatus();
+				return;
+			}
             getConfig();
 		}
 
@@ -1263,6 +1270,26 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
 		// buttons reflect Running.
 		WSController.WaitForStatus(ServiceControllerStatus.Running);
 		SetButtonStatus();
+	}
+
+
+	/// <summary>
+	/// Waits for a started service to run, as long as the service manager waits for a start
+	/// (30 seconds); a service whose start fails has returned to Stopped by then. False, with a
+	/// message, when it does not run.
+	/// </summary>
+	private bool WaitForStart(ServiceController controller)
+	{
+		try
+		{
+			controller.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
+			return true;
+		}
+		catch (System.ServiceProcess.TimeoutException)
+		{
+			MessageBox.Show("Der Dienst " + controller.DisplayName + " konnte nicht gestartet werden.", "MivoVan-Servermanager", MessageBoxButtons.OK, MessageBoxIcon.Error);
+			return false;
+		}
 	}
 
 
@@ -1363,6 +1390,7 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
 					P.TopMost = true;
 					P.Show(this);
 
+					MivoVanLicenseServiceClient proxy = null;
 					try 
 					{
 						// Every *.all file in the install folder is removed before the chosen file
@@ -1375,7 +1403,7 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
 						// The third argument allows overwriting, so a file with the same name in
 						// the install folder is replaced.
 						File.Copy(fb.FileName, installDir + @"\" + Path.GetFileName(fb.FileName), true);
-						var proxy = new MivoVanLicenseServiceClient(new InstanceContext(this));
+						proxy = new MivoVanLicenseServiceClient(new InstanceContext(this));
 						proxy.Open();
 						// After the file is in place, the running service is told to reload, and
 						// then the view is refreshed.
@@ -1385,6 +1413,8 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
 					} 
 					catch (Exception fault)
 					{
+						if (proxy != null)
+							proxy.Abort();
 						MessageBox.Show("Fehler beim Aktualisieren der Lizenz. " + Environment.NewLine + fault.Message, "MivoVan-Servermanager", MessageBoxButtons.OK, MessageBoxIcon.Error);
 					}
 					finally
@@ -1560,6 +1590,9 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
 
 	private void btn_refresh_Click(object sender, EventArgs e)
 	{
+        // The controllers keep the state they last read: read it anew.
+        WSController.Refresh();
+        updateServiceController.Refresh();
         SetButtonStatus();
 		// SetButtonStatus runs first so that the Stop state is current. Stop is enabled for
 		// Running and Paused, so the config is fetched in either state.
@@ -1790,10 +1823,11 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
 
     private void btn_broadcast_Click(object sender, EventArgs e)
     {
+        MivoVanLicenseServiceClient proxy = null;
         try
         {
             // create proxy for license server
-            var proxy = new MivoVanLicenseServiceClient(new InstanceContext(this));
+            proxy = new MivoVanLicenseServiceClient(new InstanceContext(this));
             proxy.Open();
             // The text is sent as typed, including an empty string.
             proxy.broadcastMessage(this.tb_broadcast.Text);
@@ -1805,6 +1839,8 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
         }
         catch (Exception)
         {
+            if (proxy != null)
+                proxy.Abort();
             MessageBox.Show("Fehler beim Senden der Nachricht.", "Message Broadcast", MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
     }
@@ -1865,7 +1901,7 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
             updateServiceController.Start();
         }
 
-        updateServiceController.WaitForStatus(ServiceControllerStatus.Running);
+        WaitForStart(updateServiceController);
         SetButtonStatus();
     }
 
@@ -1896,7 +1932,7 @@ public class WSControllerForm : Form, MivoVanLicenseServiceCallback
             updateServiceController.WaitForStatus(ServiceControllerStatus.Stopped);
 
             updateServiceController.Start();
-            updateServiceController.WaitForStatus(ServiceControllerStatus.Running);
+            WaitForStart(updateServiceController);
 
             SetButtonStatus();
         }

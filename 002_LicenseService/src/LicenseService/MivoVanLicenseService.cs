@@ -48,8 +48,9 @@ namespace LicenseService
             }
             catch (Exception e)
             {
-                // write to logfile
+                // write to logfile; the service manager reports the start as failed
                 Logger.writeLine(e.ToString());
+                throw;
             }
         }
 

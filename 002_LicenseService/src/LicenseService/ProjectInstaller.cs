@@ -67,6 +67,7 @@ namespace LicenseService
                 {
                     sc.ServiceName = "MivoVanLicenseService";
                     sc.Stop();
+                    sc.WaitForStatus(ServiceControllerStatus.Stopped);
                     eventLog1.WriteEntry("MivoVanLicenseService stopped");
                 }
             }
