@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
 using System.Text;
@@ -156,12 +157,19 @@ namespace Backend.Tests
             return updater;
         }
 
-        private static int CountRows(string database)
+        /// <summary>The texts of tbl_zenderex's rows, joined with |.</summary>
+        private static string Texts(string database)
         {
             using (var con = new SqlConnection(SqlServerStandIn.Database(database)))
             {
                 con.Open();
-                return (int)new SqlCommand("SELECT COUNT(*) FROM tbl_zenderex", con).ExecuteScalar();
+                var texts = new List<string>();
+                using (SqlDataReader reader = new SqlCommand("SELECT text FROM tbl_zenderex ORDER BY id", con).ExecuteReader())
+                {
+                    while (reader.Read())
+                        texts.Add(reader.GetString(0));
+                }
+                return string.Join("|", texts);
             }
         }
 
@@ -205,10 +213,11 @@ namespace Backend.Tests
         {
             Assert.True(Environment.GetEnvironmentVariable("MONO_IOMAP") == "all", "UpdateDB joins paths with backslashes: run the tests with MONO_IOMAP=all");
             string database = CreateDatabase();
-            ServerUpdater updater = UnzippedUpdate(database, Script, "INSERT INTO tbl_zenderex (text) VALUES ('additional');\nGO\n");
+            // A line of a statement that ends in GO is no batch end.
+            ServerUpdater updater = UnzippedUpdate(database, Script, "INSERT INTO tbl_zenderex (text) VALUES ('Chicago\nSAN DIEGO\n');\nGO\n");
 
             Assert.True(updater.UpdateDB(), m_log.ToString());
-            Assert.Equal(2, CountRows(database));
+            Assert.Equal("26.2.0.0|Chicago\nSAN DIEGO\n", Texts(database));
         }
 
         [Fact]
@@ -222,7 +231,7 @@ namespace Backend.Tests
             Assert.Contains("Fehler bei der Aktualisierung der Datenbank.", m_log.ToString());
             Assert.Contains("tbl_missing", m_log.ToString());
             // the table the first script made is gone with the rollback
-            SqlException x = Assert.Throws<SqlException>(() => CountRows(database));
+            SqlException x = Assert.Throws<SqlException>(() => Texts(database));
             Assert.Equal(208, x.Number);
         }
     }

@@ -7,7 +7,7 @@ namespace ZendeRex
     public class Logger
     {
         // object to lock resources
-        private object thisLock = new object();
+        private static object thisLock = new object();
         
         // path of logfile
         private static string location = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "mneo_serverupdate.log");
@@ -18,50 +18,54 @@ namespace ZendeRex
         //public methods
         public void writeLine(string line)
         {
-            try
+            // one lock for every logger: the size check, the move and the append go together
+            lock (thisLock)
             {
-                TextWriter tw = null;
-
-                // Create a file to write to if it not allready exist.
-                if (!File.Exists(location))
+                try
                 {
-                    tw = File.CreateText(location);
-                    tw.Close();
-                }
+                    TextWriter tw = null;
 
-                // Check file size.
-                FileInfo file = new FileInfo(location);
-                if (file.Length > maxLogFileSizeKb * 1024)
-                {
-                    // Move the old file.
-                    try
+                    // Create a file to write to if it not allready exist.
+                    if (!File.Exists(location))
                     {
-                        lock (thisLock)
+                        tw = File.CreateText(location);
+                        tw.Close();
+                    }
+
+                    // Check file size.
+                    FileInfo file = new FileInfo(location);
+                    if (file.Length > maxLogFileSizeKb * 1024)
+                    {
+                        // Move the old file.
+                        try
                         {
-                            if (File.Exists(location.Replace(".log", ".bak")))
-                                File.Delete(location.Replace(".log", ".bak"));
-                            File.Move(location, location.Replace(".log", ".bak"));
-                            tw = File.CreateText(location);
-                            tw.Close();
+                            lock (thisLock)
+                            {
+                                if (File.Exists(location.Replace(".log", ".bak")))
+                                    File.Delete(location.Replace(".log", ".bak"));
+                                File.Move(location, location.Replace(".log", ".bak"));
+                                tw = File.CreateText(location);
+                                tw.Close();
+                            }
+                        }
+                        catch (Exception)
+                        {
+
                         }
                     }
-                    catch (Exception)
-                    {
 
-                    }
+                    tw = TextWriter.Synchronized(File.AppendText(location));
+
+                    // Write to the file.
+                    tw.WriteLine(DateTime.Now.ToString() + ": " + line);
+
+                    // Close the stream.
+                    tw.Close();
                 }
-
-                tw = TextWriter.Synchronized(File.AppendText(location));
-
-                // Write to the file.
-                tw.WriteLine(DateTime.Now.ToString() + ": " + line);
-
-                // Close the stream.
-                tw.Close();
-            }
-            catch (Exception)
-            {
-                // no error to end user!
+                catch (Exception)
+                {
+                    // no error to end user!
+                }
             }
         }
     }

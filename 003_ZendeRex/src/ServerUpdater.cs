@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.ServiceProcess;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml;
 using System.Threading;
 using Microsoft.Win32;
@@ -183,7 +184,7 @@ namespace ZendeRex
                     string serverVersionLookupUrl = GetUpdateUrl();
                     if (!string.IsNullOrWhiteSpace(serverVersionLookupUrl))
                     {
-                        serverVersionLookupUrl = serverVersionLookupUrl + "/" + m_serverVersionLookupFileName;
+                        serverVersionLookupUrl = serverVersionLookupUrl + m_serverVersionLookupFileName;
                         string fileOut = Path.Combine(m_downloadDir, m_serverVersionLookupFileName);
                         Directory.CreateDirectory(m_downloadDir);
 
@@ -505,7 +506,7 @@ namespace ZendeRex
             {
                 if (connection != null && connection.State == ConnectionState.Open)
                 {
-                    connection.InfoMessage += connection_InfoMessage;
+                    connection.InfoMessage -= connection_InfoMessage;
                     connection.Close();
                 }
             }
@@ -547,13 +548,13 @@ namespace ZendeRex
             try
             {
                 FileInfo file = new FileInfo(m_extractFolder + "\\DB\\" + "mneo_db_script_" + m_recommendedServerVersion.ToString().Replace(".", "_") + ".sql");
-                string scriptContent = file.OpenText().ReadToEnd();
+                string scriptContent = File.ReadAllText(file.FullName);
 
                 if (String.IsNullOrWhiteSpace(scriptContent))
                 {
                     throw new Exception("Das Skript zur Datenbankaktualisierung konnte nicht gelesen werden.");
                 }
-                scriptContent = scriptContent.Replace("GO\r\n", string.Empty).Replace("GO\n", string.Empty);
+                List<string> batches = splitBatches(scriptContent);
 
                 List<string> additionalScripts = getAdditionalScripts();
 
@@ -564,7 +565,11 @@ namespace ZendeRex
                 connection.Open();
                 transaction = connection.BeginTransaction();
                 sqlCommand.Transaction = transaction;
-                sqlCommand.ExecuteNonQuery();
+                foreach (string batch in batches)
+                {
+                    sqlCommand.CommandText = batch;
+                    sqlCommand.ExecuteNonQuery();
+                }
 
                 // execute optional scenario-based additional scripts
                 foreach (string script in additionalScripts)
@@ -607,12 +612,27 @@ namespace ZendeRex
             while (File.Exists(m_extractFolder + "\\DB\\" + "mneo_db_script_" + m_recommendedServerVersion.ToString().Replace(".", "_") + ".sql_" + cur.ToString()))
             {
                 FileInfo file = new FileInfo(m_extractFolder + "\\DB\\" + "mneo_db_script_" + m_recommendedServerVersion.ToString().Replace(".", "_") + ".sql_" + cur.ToString());
-                string scriptContent = file.OpenText().ReadToEnd();
-                additionalScripts.Add(scriptContent.Replace("GO\r\n", string.Empty).Replace("GO\n", string.Empty));
+                string scriptContent = File.ReadAllText(file.FullName);
+                additionalScripts.AddRange(splitBatches(scriptContent));
                 cur++;
             }
 
             return additionalScripts;
+        }
+
+
+        /// <summary>
+        /// the batches of a script: the parts between lines that hold only GO
+        /// </summary>
+        private static List<string> splitBatches(string script)
+        {
+            List<string> batches = new List<string>();
+            foreach (string batch in Regex.Split(script, @"^[ \t]*GO[ \t]*\r?$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
+            {
+                if (!String.IsNullOrWhiteSpace(batch))
+                    batches.Add(batch);
+            }
+            return batches;
         }
 
 

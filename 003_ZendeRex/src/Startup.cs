@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using WPF = System.Windows.Controls;
@@ -12,7 +13,8 @@ namespace ZendeRex
         static void Main()
         {
             // check only once per desktop session if the application is already running using Process class
-            Process[] processes = Process.GetProcessesByName("ZendeRex");
+            int sessionId = Process.GetCurrentProcess().SessionId;
+            Process[] processes = Process.GetProcessesByName("ZendeRex").Where(p => p.SessionId == sessionId).ToArray();
             bool isAppRunning = true;
             if (processes != null)
             {
