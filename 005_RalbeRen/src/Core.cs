@@ -72,7 +72,7 @@ namespace RalbeRen {
 			if (this.downloadDirOK() && this.m_installedServerVersion != null) {
 				string updateUrl = this.GetUpdateUrl();
 				if (!string.IsNullOrWhiteSpace(updateUrl)) {
-					updateUrl = updateUrl + @"/" + this.m_serverVersionLookupFileName;
+					updateUrl = updateUrl + this.m_serverVersionLookupFileName;
 					string filename = Path.Combine(this.m_downloadDir, m_serverVersionLookupFileName);
 
 					using(WebClient wc = new WebClient()) {
@@ -166,7 +166,7 @@ namespace RalbeRen {
 		public System.Version GetCurrentClientVersion() {
 			System.Version version = null;
 			try {
-				foreach (string fi in Directory.GetFiles(this.m_downloadDir,"MivoVanClient*.exe")) {
+				foreach (string fi in Directory.GetFiles(this.m_downloadDir,"MivoVanClient_*.exe")) {
 					Version fiVer;
 					if (System.Version.TryParse(Path.GetFileName(fi).Replace(".exe", string.Empty).Substring("MivoVanClient_".Length).Replace("_", "."), out fiVer)) {
 						if (version == null || fiVer > version) {
@@ -227,10 +227,11 @@ namespace RalbeRen {
 
 		public string GetMNeoHashFromFile(string filename) {
 			try {
-				FileStream fs = new FileStream(filename, FileMode.Open);
-				var md5 = new MD5CryptoServiceProvider();
-				var hashValue = md5.ComputeHash(fs);
-				fs.Close();
+				byte[] hashValue;
+				using (FileStream fs = new FileStream(filename, FileMode.Open))
+				using (var md5 = new MD5CryptoServiceProvider()) {
+					hashValue = md5.ComputeHash(fs);
+				}
 				StringBuilder sb = new StringBuilder();
 				for (int i = 0; i < hashValue.Length; i++) {
 					sb.Append(hashValue[i].ToString("x2"));
