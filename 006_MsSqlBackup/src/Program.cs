@@ -229,6 +229,7 @@ namespace MsSqlBackup
             restore.Devices.AddDevice(backupFile, DeviceType.File);
             string errorMessage;
             bool backupOK = restore.SqlVerify(server, out errorMessage);
+            server.ConnectionContext.Disconnect();
             if (!backupOK)
             {
                 Info += (errorMessage + Environment.NewLine);
@@ -271,6 +272,8 @@ namespace MsSqlBackup
                 NetworkCredential cred = new NetworkCredential(SmtpUser, SmtpPassword);
                 client.Credentials = cred;
                 client.Send(message);
+                client.Dispose();
+                message.Dispose();
             }
             catch (Exception ex)
             {
