@@ -272,24 +272,23 @@ namespace Backend.Tests
                     Call(form, handler);
                     states.Add(State(form, "ButtonStart", "ButtonStop", "ButtonPause", "MivoVanLicenseService"));
                 }
-                // The update service checks for a client at each start; the next step waits for the check
+                // The update service checks for a client at each start; each step waits for the check
                 // to begin, for a stop right after a start ends the check with the service.
-                string[] handlers = { "btn_updateServiceStop_Click", "btn_updateServiceStart_Click", "btn_updateServiceRestart_Click", "", "btn_refresh_Click", "btn_updateServiceStart_Click" };
-                int[] checksAfter = { 0, 1, 2, 2, 2, 3 };
-                for (int i = 0; i < handlers.Length; i++)
+                Action<string, int> update = (handler, checksAfter) =>
                 {
-                    // "": the update service is stopped outside the window, which shows it at its refresh
-                    if (handlers[i] == "")
-                    {
-                        var update = new ServiceController("MivoVanUpdateService");
-                        update.Stop();
-                        update.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(60));
-                        continue;
-                    }
-                    Call(form, handlers[i]);
+                    Call(form, handler);
                     states.Add(State(form, "btn_updateServiceStart", "btn_updateServiceStop", "btn_updateServiceRestart", "MivoVanUpdateService"));
-                    Assert.True(LicenseServiceHost.WaitUntil(() => checks() == checksBefore + checksAfter[i]), handlers[i]);
-                }
+                    Assert.True(LicenseServiceHost.WaitUntil(() => checks() == checksBefore + checksAfter), handler);
+                };
+                update("btn_updateServiceStop_Click", 0);
+                update("btn_updateServiceStart_Click", 1);
+                update("btn_updateServiceRestart_Click", 2);
+                // stopped outside the window, which shows it at its refresh
+                var updateService = new ServiceController("MivoVanUpdateService");
+                updateService.Stop();
+                updateService.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(60));
+                update("btn_refresh_Click", 2);
+                update("btn_updateServiceStart_Click", 3);
                 form.Close();
             });
 
