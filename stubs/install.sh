@@ -29,7 +29,7 @@ export LICENSE_CENTER_ADDRESS="${LICENSE_CENTER_ADDRESS:-net.tcp://127.0.0.1:873
 export CONNECTION_STRING="Data Source=127.0.0.1\\SQLEXPRESS;Initial Catalog=mneodb;User ID=sa;Password=${SA_PASSWORD:-${MSSQL_SA_PASSWORD:-<sa-password>}}"
 
 # The parts whose programs are installed, and the service programs among them, in install order.
-PARTS="001_ServiceReference1 002_LicenseService 003_ZendeRex 004_MivoVanUpdateService"
+PARTS="MivoVan-Servermanager MivoVanLicenseService ZendeRex MivoVanUpdateService"
 SERVICES="MivoVanLicenseService.exe MivoVanUpdateService.exe"
 INSTALLUTIL="$REPO/stubs/installutil/bin/$CONFIGURATION/net48/installutil.exe"
 
@@ -53,13 +53,13 @@ fi
 
 mkdir -p "$INSTALL_DIR"
 for part in $PARTS; do
-    if [ -d "$REPO/$part/src/bin/$CONFIGURATION/net48" ]; then
-        cp -r "$REPO/$part/src/bin/$CONFIGURATION/net48/." "$INSTALL_DIR/"
+    if [ -d "$REPO/$part/bin/$CONFIGURATION/net48" ]; then
+        cp -r "$REPO/$part/bin/$CONFIGURATION/net48/." "$INSTALL_DIR/"
     fi
 done
 # MsSqlBackup (net10.0), in the folder of its own where the server manager's backup plan runs it.
-if [ -d "$REPO/006_MsSqlBackup/src/bin/$CONFIGURATION/net10.0" ]; then
-    mkdir -p "$INSTALL_DIR/MsSqlBackup" && cp -r "$REPO/006_MsSqlBackup/src/bin/$CONFIGURATION/net10.0/." "$INSTALL_DIR/MsSqlBackup/"
+if [ -d "$REPO/MsSqlBackup/bin/$CONFIGURATION/net10.0" ]; then
+    mkdir -p "$INSTALL_DIR/MsSqlBackup" && cp -r "$REPO/MsSqlBackup/bin/$CONFIGURATION/net10.0/." "$INSTALL_DIR/MsSqlBackup/"
 fi
 
 # The registry path is the one the programs choose: Wow6432Node on a 64-bit system. csharp

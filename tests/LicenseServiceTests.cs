@@ -463,7 +463,7 @@ namespace Backend.Tests
                 con.Open();
                 var restore = new SqlCommand("RESTORE DATABASE @name FROM DISK = @disk WITH MOVE N'mneodb' TO @mdf, MOVE N'mneodb_log' TO @ldf, REPLACE", con);
                 restore.Parameters.AddWithValue("@name", name);
-                restore.Parameters.AddWithValue("@disk", System.IO.Path.Combine(SqlServerStandIn.RepoRoot, "007_SetupMivoVanDB", "src", "mneodb.BAK"));
+                restore.Parameters.AddWithValue("@disk", System.IO.Path.Combine(SqlServerStandIn.RepoRoot, "SetupMivoVanDB", "mneodb.BAK"));
                 restore.Parameters.AddWithValue("@mdf", dir + name + ".mdf");
                 restore.Parameters.AddWithValue("@ldf", dir + name + "_log.ldf");
                 restore.ExecuteNonQuery();

@@ -19,7 +19,7 @@ namespace Backend.Tests
             string built = new[]
             {
                 Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "MsSqlBackup", "debug"),
-                Path.Combine(SqlServerStandIn.RepoRoot, "006_MsSqlBackup", "src", "bin", "Debug", "net10.0"),
+                Path.Combine(SqlServerStandIn.RepoRoot, "MsSqlBackup", "bin", "Debug", "net10.0"),
             }.Select(Path.GetFullPath).First(d => File.Exists(Path.Combine(d, "MsSqlBackup.dll")));
             string dir = SqlServerStandIn.TempFolder();
             foreach (string file in Directory.GetFiles(built, "*", SearchOption.AllDirectories))
