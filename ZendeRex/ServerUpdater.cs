@@ -426,7 +426,7 @@ namespace ZendeRex
         {
             connectionOK = false;
 
-            bool backupSuccess = false;
+            bool fullDbAccess = false;
 
             SqlConnection connection = null;
             SqlCommand command = null;
@@ -438,14 +438,14 @@ namespace ZendeRex
 
                 connection.Open();
                 connectionOK = true;
-                object o = command.ExecuteScalar();
+                object isSysadmin = command.ExecuteScalar();
                 connection.Close();
 
-                if (o is int)
+                if (isSysadmin is int)
                 {
-                    if ((int)o == 1)
+                    if ((int)isSysadmin == 1)
                     {
-                        backupSuccess = true;
+                        fullDbAccess = true;
                     }
                 }
             }
@@ -461,7 +461,7 @@ namespace ZendeRex
                 }
             }
 
-            return backupSuccess;
+            return fullDbAccess;
         }
 
 
@@ -640,12 +640,12 @@ namespace ZendeRex
         {
             // execute installer and wait until done
             string installerPath = m_extractFolder + "\\Server\\setup.exe";
-            var compilerProc = new Process();
-            compilerProc.StartInfo.FileName = installerPath;
-            compilerProc.Start();
-            compilerProc.WaitForExit();
+            var installerProc = new Process();
+            installerProc.StartInfo.FileName = installerPath;
+            installerProc.Start();
+            installerProc.WaitForExit();
 
-            if (compilerProc.ExitCode != 0)
+            if (installerProc.ExitCode != 0)
             {
                 return false;
             }

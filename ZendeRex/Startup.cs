@@ -15,19 +15,19 @@ namespace ZendeRex
             // check only once per desktop session if the application is already running using Process class
             int sessionId = Process.GetCurrentProcess().SessionId;
             Process[] processes = Process.GetProcessesByName("ZendeRex").Where(p => p.SessionId == sessionId).ToArray();
-            bool isAppRunning = true;
+            bool isOnlyInstance = true;
             if (processes != null)
             {
                 if (processes.Length > 1)
-                    isAppRunning = false;
+                    isOnlyInstance = false;
             }
 
-            if (isAppRunning) // load the aplication if the process not exist or is the only one running.
+            if (isOnlyInstance) // load the aplication if the process not exist or is the only one running.
             {
-                App sciptApp = new App();
-                sciptApp.MainWindow = new MainWindow();
-                sciptApp.MainWindow.Show();
-                sciptApp.Run();
+                App app = new App();
+                app.MainWindow = new MainWindow();
+                app.MainWindow.Show();
+                app.Run();
             }
         }
     }
