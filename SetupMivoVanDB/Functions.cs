@@ -12,7 +12,7 @@ namespace SetupMivoVanDB
     public static class Functions
     {
         public static string SQLServerIP = "127.0.0.1";
-        public static string SQLServerSchema = "SQLEXPRESS";
+        public static string SQLServerInstance = "SQLEXPRESS";
         public static string saPWD = "<sa-password>";
 
         /// <summary>
