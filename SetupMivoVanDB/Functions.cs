@@ -161,12 +161,12 @@ namespace SetupMivoVanDB
             SqlCommand SPcmd = new SqlCommand("SP_CONFIGURE", con);
             SPcmd.CommandType = System.Data.CommandType.StoredProcedure;
             {
-                SqlParameter withBlock2 = SPcmd.Parameters.Add("@configname", System.Data.SqlDbType.VarChar);
-                withBlock2.Direction = System.Data.ParameterDirection.Input;
-                withBlock2.Value = configname;
-                SqlParameter withBlock = SPcmd.Parameters.Add("@configvalue", System.Data.SqlDbType.Int);
-                withBlock.Direction = System.Data.ParameterDirection.Input;
-                withBlock.Value = value;
+                SqlParameter configNameParameter = SPcmd.Parameters.Add("@configname", System.Data.SqlDbType.VarChar);
+                configNameParameter.Direction = System.Data.ParameterDirection.Input;
+                configNameParameter.Value = configname;
+                SqlParameter configValueParameter = SPcmd.Parameters.Add("@configvalue", System.Data.SqlDbType.Int);
+                configValueParameter.Direction = System.Data.ParameterDirection.Input;
+                configValueParameter.Value = value;
             }
             SPcmd.ExecuteNonQuery();
         }
@@ -233,7 +233,7 @@ namespace SetupMivoVanDB
 
                 SQLCom = new SqlCommand(cmd, SQLCon);
                 SQLCon.Open();
-                int Ret = SQLCom.ExecuteNonQuery();
+                SQLCom.ExecuteNonQuery();
                 SQLCon.Close();
                 ret = true;
             }
@@ -288,7 +288,7 @@ namespace SetupMivoVanDB
                 // allows up to 600 seconds.
                 SQLCom.CommandTimeout = 600;
                 SQLCon.Open();
-                int Ret = SQLCom.ExecuteNonQuery();
+                SQLCom.ExecuteNonQuery();
                 SQLCon.Close();
                 ret = true;
             }
