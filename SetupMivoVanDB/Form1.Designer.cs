@@ -60,7 +60,7 @@ namespace SetupMivoVanDB
             this.pb_connectionCheck = new System.Windows.Forms.PictureBox();
             this.btn_testSQLConnection = new System.Windows.Forms.Button();
             this.label9 = new System.Windows.Forms.Label();
-            this.tb_SQLSchema = new System.Windows.Forms.TextBox();
+            this.tb_SQLInstance = new System.Windows.Forms.TextBox();
             this.label7 = new System.Windows.Forms.Label();
             this.tb_sa_Pwd = new System.Windows.Forms.TextBox();
             this.label8 = new System.Windows.Forms.Label();
@@ -365,7 +365,7 @@ namespace SetupMivoVanDB
             this.groupBox4.Controls.Add(this.pb_connectionCheck);
             this.groupBox4.Controls.Add(this.btn_testSQLConnection);
             this.groupBox4.Controls.Add(this.label9);
-            this.groupBox4.Controls.Add(this.tb_SQLSchema);
+            this.groupBox4.Controls.Add(this.tb_SQLInstance);
             this.groupBox4.Controls.Add(this.label7);
             this.groupBox4.Controls.Add(this.tb_sa_Pwd);
             this.groupBox4.Controls.Add(this.label8);
@@ -406,12 +406,12 @@ namespace SetupMivoVanDB
             this.label9.TabIndex = 10;
             this.label9.Text = "SQL-Instanz";
             // 
-            // tb_SQLSchema
+            // tb_SQLInstance
             // 
-            this.tb_SQLSchema.Location = new System.Drawing.Point(110, 23);
-            this.tb_SQLSchema.Name = "tb_SQLSchema";
-            this.tb_SQLSchema.Size = new System.Drawing.Size(322, 20);
-            this.tb_SQLSchema.TabIndex = 1;
+            this.tb_SQLInstance.Location = new System.Drawing.Point(110, 23);
+            this.tb_SQLInstance.Name = "tb_SQLInstance";
+            this.tb_SQLInstance.Size = new System.Drawing.Size(322, 20);
+            this.tb_SQLInstance.TabIndex = 1;
             // 
             // label7
             // 
@@ -575,7 +575,7 @@ namespace SetupMivoVanDB
         private System.Windows.Forms.PictureBox pb_createGeoDb;
         private System.Windows.Forms.GroupBox groupBox4;
         private System.Windows.Forms.Label label9;
-        private System.Windows.Forms.TextBox tb_SQLSchema;
+        private System.Windows.Forms.TextBox tb_SQLInstance;
         private System.Windows.Forms.Label label7;
         private System.Windows.Forms.TextBox tb_sa_Pwd;
         private System.Windows.Forms.Label label8;

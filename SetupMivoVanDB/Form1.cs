@@ -11,7 +11,7 @@ namespace SetupMivoVanDB
         {
             InitializeComponent();
             tb_SQLServerIp.Text = Functions.SQLServerIP;
-            tb_SQLSchema.Text = Functions.SQLServerSchema;
+            tb_SQLInstance.Text = Functions.SQLServerInstance;
             tb_sa_Pwd.Text = Functions.saPWD;
             // Every database step stays locked until a connection has been checked. The CLR,
             // create and restore steps all depend on the connection string that is only filled in
@@ -31,7 +31,7 @@ namespace SetupMivoVanDB
 
         private void Form1_Load(object sender, EventArgs e)
         {
-            this.ActiveControl = tb_SQLSchema;
+            this.ActiveControl = tb_SQLInstance;
 
         }         
 
@@ -90,7 +90,7 @@ namespace SetupMivoVanDB
 
         private void btn_testSQLConnection_Click(object sender, EventArgs e)
         {
-            this.builder.DataSource = this.tb_SQLServerIp.Text + "\\" + this.tb_SQLSchema.Text;
+            this.builder.DataSource = this.tb_SQLServerIp.Text + "\\" + this.tb_SQLInstance.Text;
             this.builder.InitialCatalog = "master";
             this.builder.UserID = "sa";
             this.builder.Password = this.tb_sa_Pwd.Text;
@@ -99,7 +99,7 @@ namespace SetupMivoVanDB
             if (!success)
             {
                 MessageBox.Show("Die Verbindung zur Datenbank konnte nicht hergestellt werden." + Environment.NewLine + 
-                    "Bitte überprüfen Sie die Verbindungseinstellungen." + Environment.NewLine + Environment.NewLine + ex.Message.ToString(), 
+                    "Bitte überprüfen Sie die Verbindungseinstellungen." + Environment.NewLine + Environment.NewLine + ex.Message, 
                     "Überprüfung der Verbindung zur Datenbank", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             else
@@ -118,7 +118,7 @@ namespace SetupMivoVanDB
                 this.changeEnableState(true);
                 this.pb_connectionCheck.Visible = true;
                 this.tb_sa_Pwd.ReadOnly = true;
-                this.tb_SQLSchema.ReadOnly = true;
+                this.tb_SQLInstance.ReadOnly = true;
                 this.tb_SQLServerIp.ReadOnly = true;
                 this.btn_testSQLConnection.Enabled = false;
             }
@@ -183,16 +183,16 @@ namespace SetupMivoVanDB
 
         private void btn_createMneoDb_Click(object sender, EventArgs e)
         {
-            String ex = String.Empty;
+            String error = String.Empty;
             // The create step runs synchronously on the UI thread, so the form does not respond
             // until it returns.
-            if (Functions.CreateDB("mneodb", Functions.CorrectPath(this.tb_mneoDbMdfPath.Text), Functions.CorrectPath(this.tb_mneoDbLdfPath.Text), this.builder.ToString(), out ex))
+            if (Functions.CreateDB("mneodb", Functions.CorrectPath(this.tb_mneoDbMdfPath.Text), Functions.CorrectPath(this.tb_mneoDbLdfPath.Text), this.builder.ToString(), out error))
             {
                 this.pb_createMneoDb.Visible = true;
             }
             else
             {
-                MessageBox.Show("Fehler beim Anlegen der Datenbank." + Environment.NewLine + Environment.NewLine + ex, "Fehler beim Anlegen der Datenbank.", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("Fehler beim Anlegen der Datenbank." + Environment.NewLine + Environment.NewLine + error, "Fehler beim Anlegen der Datenbank.", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -221,13 +221,13 @@ namespace SetupMivoVanDB
         /// </summary>
         void m_restoreMNeoDbWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            String ex = String.Empty;
-            object[] a = e.Argument as object[];
-            bool success = Functions.RestoreDBDump("mneodb", Functions.CorrectPath(a[0] as string), Functions.CorrectPath(a[1] as string), a[2] as string, out ex);
+            String error = String.Empty;
+            object[] args = e.Argument as object[];
+            bool success = Functions.RestoreDBDump("mneodb", Functions.CorrectPath(args[0] as string), Functions.CorrectPath(args[1] as string), args[2] as string, out error);
 
             // The result is always a two-item array holding a bool success flag and an error text.
             // The completed handler casts the items in that order.
-            e.Result = new object[] {success, ex};
+            e.Result = new object[] {success, error};
         }
         private void m_restoreMNeoDbWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -241,7 +241,7 @@ namespace SetupMivoVanDB
             if (!(e.Cancelled || e.Error != null))
             {
                 bool done = (bool)((object[])e.Result)[0];
-                String ex = (String)((object[])e.Result)[1];
+                String error = (String)((object[])e.Result)[1];
                 
                 if (done)
                 {
@@ -249,7 +249,7 @@ namespace SetupMivoVanDB
                 }
                 else
                 {
-                    MessageBox.Show("Fehler beim Befüllen der Datenbank." + Environment.NewLine + Environment.NewLine + ex, "Fehler beim Befüllen der Datenbank.", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show("Fehler beim Befüllen der Datenbank." + Environment.NewLine + Environment.NewLine + error, "Fehler beim Befüllen der Datenbank.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             
                 
@@ -258,17 +258,17 @@ namespace SetupMivoVanDB
 
         private void btn_createGeoDb_Click(object sender, EventArgs e)
         {
-            String ex = String.Empty;
+            String error = String.Empty;
             // On success, only this create button is disabled here. The next
             // changeEnableState(true) turns it back on.
-            if (Functions.CreateDB("geo", Functions.CorrectPath(this.tb_geoDbMdfPath.Text), Functions.CorrectPath(this.tb_geoDbLdfPath.Text), this.builder.ToString(), out ex))
+            if (Functions.CreateDB("geo", Functions.CorrectPath(this.tb_geoDbMdfPath.Text), Functions.CorrectPath(this.tb_geoDbLdfPath.Text), this.builder.ToString(), out error))
             {
                 this.pb_createGeoDb.Visible = true;
                 this.btn_createGeoDb.Enabled = false;
             }
             else
             {
-                MessageBox.Show("Fehler beim Anlegen der Datenbank." + Environment.NewLine + Environment.NewLine + ex, "Fehler beim Anlegen der Datenbank.", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("Fehler beim Anlegen der Datenbank." + Environment.NewLine + Environment.NewLine + error, "Fehler beim Anlegen der Datenbank.", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -296,7 +296,7 @@ namespace SetupMivoVanDB
             if (!(e.Cancelled || e.Error != null))
             {
                 bool done = (bool)((object[])e.Result)[0];
-                String ex = (String)((object[])e.Result)[1];
+                String error = (String)((object[])e.Result)[1];
 
                 if (done)
                 {
@@ -304,7 +304,7 @@ namespace SetupMivoVanDB
                 }
                 else
                 {
-                    MessageBox.Show("Fehler beim Befüllen der Datenbank." + Environment.NewLine + Environment.NewLine + ex, "Fehler beim Befüllen der Datenbank.", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show("Fehler beim Befüllen der Datenbank." + Environment.NewLine + Environment.NewLine + error, "Fehler beim Befüllen der Datenbank.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
 
 
@@ -313,26 +313,26 @@ namespace SetupMivoVanDB
 
         void m_restoreGeoDbWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            String ex = String.Empty;
-            object[] a = e.Argument as object[];
+            String error = String.Empty;
+            object[] args = e.Argument as object[];
             // The paths are passed through CorrectPath here in the worker, not when they are read
             // from the text boxes.
-            bool success = Functions.RestoreDBDump("geo", Functions.CorrectPath(a[0] as string), Functions.CorrectPath(a[1] as string), a[2] as string, out ex);
+            bool success = Functions.RestoreDBDump("geo", Functions.CorrectPath(args[0] as string), Functions.CorrectPath(args[1] as string), args[2] as string, out error);
 
-            e.Result = new object[] { success, ex };
+            e.Result = new object[] { success, error };
         }
 
         private void btn_openFirewall_Click(object sender, EventArgs e)
         {
-            String ex = String.Empty;
+            String error = String.Empty;
             // The firewall step does not use the connection, so it is available even before the
             // connection check.
-            if (Functions.OpenFirewallPorts(out ex))
+            if (Functions.OpenFirewallPorts(out error))
             {
                 this.pb_openFirewall.Visible = true;
             }
             else {
-                MessageBox.Show("Fehler beim Öffnen der Firewall-Ports." + Environment.NewLine + Environment.NewLine + ex, "Fehler beim Öffnen der Firewall-Ports", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("Fehler beim Öffnen der Firewall-Ports." + Environment.NewLine + Environment.NewLine + error, "Fehler beim Öffnen der Firewall-Ports", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
     }
