@@ -245,9 +245,9 @@ namespace LicenseService
             });
         }
 
-        public byte[] SaveToDoDefinition(string connectionString, byte[] storbinaryageOrder)
+        public byte[] SaveToDoDefinition(string connectionString, byte[] binary)
         {
-            return save(connectionString, storbinaryageOrder);
+            return save(connectionString, binary);
         }
 
         public byte[] SaveProject(string connectionString, byte[] binary)
