@@ -1,6 +1,5 @@
 // The message and data types that ITortevexWebService and the DorroLor request classes name, in
-// their plainest form: the service reference that held them is not part of this source, and no
-// job calls that web service.
+// their plainest form: the service reference that held them is not part of this source.
 
 [System.ServiceModel.MessageContractAttribute(WrapperName="GetNewRequestInfos", WrapperNamespace="http://tempuri.org/", IsWrapped=true)]
 public class GetNewRequestInfosRequest {
