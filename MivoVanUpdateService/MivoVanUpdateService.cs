@@ -78,8 +78,8 @@ namespace MivoVanUpdateService
 
 
                 Version RecommendedClientVersion = null;
-                String lookupFileBody = null;
-                if ((RecommendedClientVersion = core.DownloadServerVersionLookup(out lookupFileBody)) == null)
+                String recommendedClientMd5 = null;
+                if ((RecommendedClientVersion = core.DownloadServerVersionLookup(out recommendedClientMd5)) == null)
                 {
                     return false;
                 }
