@@ -313,8 +313,6 @@ namespace RalbeRen {
 		public bool DeleteFileShare() {
 			bool result = false;
 
-			string servername = Environment.MachineName;
-			string filepath = this.m_downloadDir;
 			string sharename = FileShareName;
 			try {
 				ManagementClass managementClass = new ManagementClass("Win32_Share");
