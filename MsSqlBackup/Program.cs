@@ -259,9 +259,9 @@ namespace MsSqlBackup
                     // Several recipients are separated by ';'. Empty entries from doubled or
                     // trailing separators are dropped.
                     string[] to = MailTo.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-                    foreach (string a in to)
+                    foreach (string recipient in to)
                     {
-                        message.To.Add(a.Trim());
+                        message.To.Add(recipient.Trim());
                     }
                 }
                 MailAddress from = new MailAddress(SmtpAddress);
