@@ -14,7 +14,7 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// The server manager's jobs that need no running service. The licence service must not be
+    /// What the server manager does without a running service. The licence service must not be
     /// installed on this machine (stubs/install.sh -u removes it).
     /// </summary>
     [Collection("registry")]
@@ -225,7 +225,7 @@ namespace Backend.Tests
     }
 
     /// <summary>
-    /// The server manager's jobs against both services installed and running, without a licence.
+    /// What the server manager does with both services installed and running, without a licence.
     /// </summary>
     [Collection("registry")]
     public class ServerManagerServiceTests : FormDriver, IClassFixture<InstalledServer>
